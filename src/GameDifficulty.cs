@@ -1,0 +1,3 @@
+public enum GameDifficulty { Normal, Hard, Relax, UserNormal, UserHard }
+
+public enum ImportMusicMethod { ITUNES, SOUNDCLOUD }
