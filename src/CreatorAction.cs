@@ -98,9 +98,6 @@ class CreatorAction
         actionEvent = new Event(e);
     }
 
-    /// <summary>
-    /// The dust list and original star time are not copied, so a copy reads null and 0 for them.
-    /// </summary>
     public CreatorAction(CreatorAction cpy)
     {
         actionObj = cpy.actionObj;
@@ -108,6 +105,8 @@ class CreatorAction
         actionCreation = cpy.actionCreation;
         actionIsStar = cpy.actionIsStar;
         actionIsDust = cpy.actionIsDust;
+        listOfDust = cpy.listOfDust;
+        actionStarOriTime = cpy.actionStarOriTime;
         actionDestruction = cpy.actionDestruction;
         actionStarPos = cpy.actionStarPos;
         actionEvent = cpy.actionEvent;

@@ -490,9 +490,7 @@ public class ScoreDisplay : MonoBehaviour {
             mainAnimator.Play("Ritual_End");
             panelAnimator.Play("Ritual_HidePanel");
             Resources.UnloadUnusedAssets();
-            // This key is "Story_Level", unlike the "Story_level" key read elsewhere, and keys may
-            // be case sensitive.
-            LoadSceneHelper.Instance.Remove("Story_Level");
+            LoadSceneHelper.Instance.Remove("Story_level");
             GameUtilities.soundFX.StopBank("ritualAmbiance", 4f);
             StartCoroutine(MainMenuTransition());
         }

@@ -8,12 +8,11 @@ public class ScreenshotScript : MonoBehaviour {
 	private int startNumber = 0;
 	void Update() {
 		if(Input.GetKeyDown(KeyCode.F12)) {
-			// Skips numbers whose files exist, then adds one more, so the first free number is
-			// left unused.
+			// Skips numbers whose files exist and uses the first free one.
 			while(File.Exists(screenshotBasename + startNumber.ToString("d3") + ".png")) {
 				++startNumber;
 			}
-			Application.CaptureScreenshot(screenshotBasename + (++startNumber).ToString("d3") + ".png", screenshotSizeFactor);
+			Application.CaptureScreenshot(screenshotBasename + (startNumber++).ToString("d3") + ".png", screenshotSizeFactor);
 		}
 	}
 }

@@ -9,7 +9,9 @@ namespace UnityEngine.UI
 
 	public class Text : Graphic
 	{
-		public string text { get; set; } = string.Empty;
+		string content = string.Empty;
+		// As in Unity, null is kept as empty text.
+		public string text { get { return content; } set { content = value ?? string.Empty; } }
 	}
 
 	public class Image : Graphic
