@@ -44,7 +44,7 @@ public abstract class GameTest : IDisposable
         return Obj(name).GetComponent<T>();
     }
 
-    public void Dispose()
+    public virtual void Dispose()
     {
         Console.SetOut(console);
         Directory.SetCurrentDirectory(Path.GetTempPath());
