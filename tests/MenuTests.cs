@@ -96,12 +96,7 @@ public class MenuTests : GameTest
 
         menu.SetActive(false);
         Assert.DoesNotContain(Frame.Objects, o => o.name == "daniel");
-        SaveUtilities.UnlockPMCF();
-        PlayerPrefsSerializer.SetInt("selectedchar", 2);
         menu.SetActive(true);
-        Assert.True(Obj("okButton").activeSelf);
-        Assert.False(Obj("buyButton").activeSelf);
-
         menu.SendMessage("ChangeCharacter", 1);
         menu.SendMessage("Customize");
         Frame.Run(70);
@@ -124,6 +119,9 @@ public class MenuTests : GameTest
         Frame.Run(2);
         Assert.True(SaveUtilities.PMCFUnlocked());
         Assert.False(menu.activeSelf);
+        menu.SetActive(true);
+        Assert.True(Obj("okButton").activeSelf);
+        Assert.False(Obj("buyButton").activeSelf);
         Restart();
         Assert.Equal(2, PlayerPrefsSerializer.GetInt("selectedchar"));
     }

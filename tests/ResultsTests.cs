@@ -56,7 +56,7 @@ public class ResultsTests : GameTest
         Assert.True(Obj("normalGrade").activeSelf);
         Assert.Equal("123 456", TextOf("scoreValue"));
         Assert.Equal("New Record", TextOf("scoreMax"));
-        Assert.Equal("93 %", TextOf("progressPercent"));
+        Assert.Equal(0.93f.ToString("P0"), TextOf("progressPercent"));
         Assert.Equal("50", TextOf("scorePerfect"));
         Assert.All(new[] { 0, 1, 2 }, i => Assert.Equal("collectibleStarFull", Get<Image>("starsCollected[" + i + "]").sprite.name));
         Assert.True(Get<Image>("RetryButton").raycastTarget);

@@ -222,7 +222,7 @@ namespace UnityEngine
 			Coroutine co = new Coroutine(routine);
 			if (!gameObject.activeInHierarchy)
 			{
-				Debug.Log("Coroutine couldn't be started because " + name + " is inactive");
+				Debug.Log("Coroutine couldn't be started because " + gameObject.name + " is inactive");
 				co.done = true;
 				return co;
 			}
@@ -317,7 +317,7 @@ namespace UnityEngine
 		public Vector2 anchorMin { get; set; }
 		public Vector2 anchorMax { get; set; }
 		public Vector2 anchoredPosition { get; set; }
-		public Rect rect { get { return new Rect(0, 0, sizeDelta.x, sizeDelta.y); } }
+		public Rect rect { get { return new Rect(sizeDelta.x, sizeDelta.y); } }
 
 		internal void CopyFrom(RectTransform other)
 		{
