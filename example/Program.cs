@@ -36,7 +36,16 @@ public static class Program
         {
             if (line.Trim().Length == 0) continue;
             Console.WriteLine("> " + line);
-            Frame.Run(Execute(line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries)));
+            int frames = 1;
+            try
+            {
+                frames = Execute(line.Trim().Split(' ', 4, StringSplitOptions.RemoveEmptyEntries));
+            }
+            catch (Exception e) when (e is FormatException || e is ArgumentException || e is MissingMethodException)
+            {
+                Console.WriteLine("cannot read " + line + ": " + e.Message);
+            }
+            Frame.Run(frames);
         }
     }
 
@@ -46,8 +55,8 @@ public static class Program
         string command = words[0];
         if (command == "frames" && words.Length == 2 && int.TryParse(words[1], out int frames))
             return frames;
-        if (command == "key" && words.Length == 2 && Enum.TryParse(words[1], out KeyCode key))
-            Frame.PressKey(key);
+        if (command == "key" && words.Length == 2)
+            Frame.PressKey(Enum.Parse<KeyCode>(words[1]));
         else if (command == "mouse" && words.Length == 3)
             Input.mousePosition = new Vector3(Number(words[1]), Number(words[2]), 0);
         else if (command == "show")

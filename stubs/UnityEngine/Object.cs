@@ -36,7 +36,7 @@ namespace UnityEngine
 		{
 			GameObject source = original is Component c ? c.gameObject : (GameObject)(Object)original;
 			GameObject copy = new GameObject(source.name + "(Clone)");
-			copy.activeSelf = false;
+			copy.SetActive(false);
 			copy.tag = source.tag;
 			copy.transform.CopyFrom(source.transform);
 			foreach (Component part in source.components.Skip(1))
