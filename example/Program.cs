@@ -81,8 +81,8 @@ public static class Program
         return float.Parse(text, CultureInfo.InvariantCulture);
     }
 
-    /// <summary>An object by name, an active one first.</summary>
-    static GameObject Find(string name)
+    /// <summary>An object by name, an active one first; the tests find objects the same way.</summary>
+    public static GameObject Find(string name)
     {
         return Frame.Objects.Where(o => o.name == name).OrderBy(o => o.activeInHierarchy ? 0 : 1).FirstOrDefault();
     }
@@ -194,7 +194,7 @@ public static class Program
         if (image != null && image.sprite != null)
             line += " [" + image.sprite.name + "]";
         Console.WriteLine(line);
-        foreach (GameObject child in Frame.Objects.Where(o => o.transform.parent == go.transform))
-            Show(child, depth + 1);
+        foreach (Transform child in go.transform.children)
+            Show(child.gameObject, depth + 1);
     }
 }

@@ -25,11 +25,14 @@ public class SequenceParser
         foreach (string line in File.ReadAllLines(path))
         {
             int eq = line.IndexOf('=');
-            if (line.StartsWith("#") && eq > 0)
+            if (line.StartsWith("#"))
             {
-                header[line.Substring(1, eq - 1)] = line.Substring(eq + 1);
+                if (eq > 0)
+                {
+                    header[line.Substring(1, eq - 1)] = line.Substring(eq + 1);
+                }
             }
-            else if (line.Trim().Length > 0 && !line.StartsWith("#"))
+            else if (line.Trim().Length > 0)
             {
                 string[] parts = line.Split(';');
                 events.Add(new Event(parts[0], int.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture)));

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -36,7 +35,7 @@ public abstract class GameTest : IDisposable
 
     protected static GameObject Obj(string name)
     {
-        return Frame.Objects.Where(o => o.name == name).OrderBy(o => o.activeInHierarchy ? 0 : 1).First();
+        return Program.Find(name);
     }
 
     protected static T Get<T>(string name)
