@@ -1,7 +1,7 @@
 // The program's start: plays the engine's part. Builds the scenes, then reads one command a line from
 // standard input, running a frame after each:
 //   frames N | key NAME | mouse X Y | open OBJ | close OBJ | click OBJ METHOD [ARG] |
-//   set OBJ MEMBER[.MEMBER...] VALUE | show [OBJ]
+//   set OBJ|Application|Social MEMBER[.MEMBER...] VALUE | show [OBJ]
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -26,7 +26,7 @@ public static class Program
             if (!File.Exists(sample))
                 File.Copy(Path.Combine(AppContext.BaseDirectory, sample), sample);
 
-        using CatalogueServer server = new CatalogueServer();
+        using CatalogueServer server = new CatalogueServer(Path.Combine(data, "catalogue"));
         CreatorLibrary.lihServer = server.Url;
         Scenes.BuildAll("track.seq");
         Frame.Run(1);
@@ -63,6 +63,8 @@ public static class Program
             Show(words.Length > 1 ? Find(words[1]) : null, words.Length > 1);
         else if (words.Length < 2)
             Console.WriteLine("unknown command: " + string.Join(' ', words));
+        else if (command == "set" && words.Length == 4 && Find(words[1]) == null && Hosts.TryGetValue(words[1], out Type host))
+            Set(host, words[2], words[3], words[1]);
         else if (Find(words[1]) is not GameObject go)
             Console.WriteLine("no object " + words[1]);
         else if (command == "open" || command == "close")
@@ -70,11 +72,14 @@ public static class Program
         else if (command == "click" && words.Length >= 3)
             Click(go, words[2], words.Length > 3 ? words[3] : null);
         else if (command == "set" && words.Length == 4)
-            Set(go, words[2], words[3]);
+            Set(go.GetComponents<Component>().FirstOrDefault(c => Member(c, words[2].Split('.')[0]) != null), words[2], words[3], go.name);
         else
             Console.WriteLine("unknown command: " + string.Join(' ', words));
         return 1;
     }
+
+    /// <summary>The stand-ins whose static members hold the host's settings.</summary>
+    static readonly Dictionary<string, Type> Hosts = new Dictionary<string, Type> { ["Application"] = typeof(Application), ["Social"] = typeof(Social) };
 
     static float Number(string text)
     {
@@ -100,32 +105,38 @@ public static class Program
         go.SendMessage(method, parameters.Length == 1 && arg != null ? Convert(arg, parameters[0].ParameterType) : null);
     }
 
-    /// <summary>Sets a field or property of a component of the object, following a dotted path; a dictionary takes the last name as its key.</summary>
-    static void Set(GameObject go, string path, string text)
+    /// <summary>Sets a field or property of a component (or a static class) following a dotted path; a dictionary takes the last name as its key.</summary>
+    static void Set(object target, string path, string text, string owner)
     {
         string[] names = path.Split('.');
-        object target = go.GetComponents<Component>().FirstOrDefault(c => Member(c, names[0]) != null);
         for (int i = 0; i < names.Length - 1 && target != null; i++)
             target = Member(target, names[i]) is MemberInfo member ? Get(target, member) : null;
         string last = names[names.Length - 1];
         if (target is IDictionary dictionary)
             dictionary[last] = Guess(text);
         else if (target != null && Member(target, last) is FieldInfo field)
-            field.SetValue(target, Convert(text, field.FieldType));
+            field.SetValue(Instance(target), Convert(text, field.FieldType));
         else if (target != null && Member(target, last) is PropertyInfo property)
-            property.SetValue(target, Convert(text, property.PropertyType));
+            property.SetValue(Instance(target), Convert(text, property.PropertyType));
         else
-            Console.WriteLine("no member " + path + " on " + go.name);
+            Console.WriteLine("no member " + path + " on " + owner);
     }
 
+    /// <summary>A public member of the object, or a static one where the target is a class.</summary>
     static MemberInfo Member(object target, string name)
     {
-        return target.GetType().GetMember(name, BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m is FieldInfo || m is PropertyInfo);
+        BindingFlags flags = BindingFlags.Public | (target is Type ? BindingFlags.Static : BindingFlags.Instance);
+        return (target as Type ?? target.GetType()).GetMember(name, flags).FirstOrDefault(m => m is FieldInfo || m is PropertyInfo);
+    }
+
+    static object Instance(object target)
+    {
+        return target is Type ? null : target;
     }
 
     static object Get(object target, MemberInfo member)
     {
-        return member is FieldInfo f ? f.GetValue(target) : ((PropertyInfo)member).GetValue(target);
+        return member is FieldInfo f ? f.GetValue(Instance(target)) : ((PropertyInfo)member).GetValue(Instance(target));
     }
 
     /// <summary>A number, bool, enum, text, list (comma-separated) or a type built from one text.</summary>
@@ -169,7 +180,7 @@ public static class Program
         return text;
     }
 
-    /// <summary>Prints each active object under the given one (all when none), with its text and sprite.</summary>
+    /// <summary>Prints each active object under the given one (all when none), with its text, sprite, sounds and handed-on values.</summary>
     static void Show(GameObject root, bool named)
     {
         if (named && root == null)
@@ -193,7 +204,13 @@ public static class Program
         Image image = go.GetComponent<Image>();
         if (image != null && image.sprite != null)
             line += " [" + image.sprite.name + "]";
+        foreach (AudioSource audio in go.GetComponents<AudioSource>())
+            line += " " + (audio.clip?.name ?? "no clip") + " volume " + audio.volume.ToString("0.###", CultureInfo.InvariantCulture) + (audio.isPlaying ? " playing" : "");
         Console.WriteLine(line);
+        LoadSceneHelper helper = go.GetComponent<LoadSceneHelper>();
+        if (helper != null)
+            foreach (KeyValuePair<string, object> entry in helper.Data)
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}{1} = {2}", new string(' ', depth * 2 + 2), entry.Key, entry.Value));
         foreach (Transform child in go.transform.children)
             Show(child.gameObject, depth + 1);
     }

@@ -119,6 +119,8 @@ public static class Scenes
         Add<Animator>("RitualAnimation", gameplay).gameObject.AddComponent<RitualAnimation>();
         RitualFlare flare = Add<RitualFlare>("RitualFlare", gameplay);
         gameplay.SetActive(true);
+        // The gameplay scene records the run on video.
+        Everyplay.StartRecording();
 
         GameObject results = Obj("ScoreDisplay", null, false);
         ScoreDisplay sd = Fill(results.AddComponent<ScoreDisplay>());

@@ -1,6 +1,7 @@
 // Stand-in for the online catalogue's server (not rebuilt): a small HTTP listener on 127.0.0.1 taking
-// LihServerCommunication's form posts. cmd=shareTrack keeps the files and answers the next id,
-// cmd=reportPlay answers ok, anything else answers error.
+// LihServerCommunication's form posts. cmd=shareTrack keeps the files in its folder as N.seq / N.seb
+// and answers the next id (after the highest kept there), cmd=reportPlay answers ok, anything else
+// answers error.
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;
@@ -14,13 +15,19 @@ using System.Web;
 public class CatalogueServer : IDisposable
 {
 	readonly HttpListener listener = new HttpListener();
+	readonly string folder;
 	int lastId;
 	public readonly Dictionary<int, NameValueCollection> tracks = new Dictionary<int, NameValueCollection>();
 	public readonly List<NameValueCollection> plays = new List<NameValueCollection>();
 	public string Url { get; private set; }
 
-	public CatalogueServer()
+	public CatalogueServer(string folder)
 	{
+		this.folder = folder;
+		Directory.CreateDirectory(folder);
+		foreach (string file in Directory.GetFiles(folder, "*.seq"))
+			if (int.TryParse(Path.GetFileNameWithoutExtension(file), out int id))
+				lastId = Math.Max(lastId, id);
 		TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
 		probe.Start();
 		int port = ((IPEndPoint)probe.LocalEndpoint).Port;
@@ -53,6 +60,8 @@ public class CatalogueServer : IDisposable
 			{
 			case "shareTrack":
 				tracks[++lastId] = form;
+				File.WriteAllText(Path.Combine(folder, lastId + ".seq"), form["seq"]);
+				File.WriteAllText(Path.Combine(folder, lastId + ".seb"), form["seb"]);
 				return "[{\"id_musicTrack\":\"" + lastId + "\"}]";
 			case "reportPlay":
 				plays.Add(form);

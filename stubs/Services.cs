@@ -121,6 +121,7 @@ namespace Analytics_Flurry
 		public EventRecordStatus LogEvent(string eventName, Dictionary<string, string> parameters)
 		{
 			events.Add((eventName, parameters));
+			Debug.Log("Flurry " + eventName + " " + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value)));
 			return EventRecordStatus.Success;
 		}
 	}

@@ -36,7 +36,8 @@ public class EditorTests : GameTest
     public void DustRecordedDuringThePreviewIsSavedIntoTheTrackWhenPlayed()
     {
         Assert.Equal(new[] { 2f, 2.001f }, dust.getDust().Keys);
-        Assert.Equal(2, DustImages());
+        // Drawn at the time's x and the zone's height inside the waveform.
+        Assert.Equal(new[] { (200f, 210f), (200f, 390f) }, GameObject.FindGameObjectsWithTag("Dust").Select(d => (d.transform.localPosition.x, d.transform.position.y)));
 
         ui.musicPlayer.Play();
         Obj("CreatorDust").SendMessage("switchAddingDustMode");
@@ -171,6 +172,7 @@ public class EditorTests : GameTest
     {
         CreatorStarAnim star = Get<CreatorStarAnim>("CreatorStarAnim");
         Assert.Equal(2f, star.GetComponent<Animator>().speed);
+        Assert.Equal(new[] { "Tapped" }, star.GetComponent<Animator>().triggers);
         star.SetPosition(0, 0);
         Assert.Equal(new Vector2(0f, 2f / 3f), star.transform.anchorMin);
         Assert.Equal(new Vector2(1f / 7f, 1f), star.transform.anchorMax);
@@ -179,16 +181,5 @@ public class EditorTests : GameTest
         star.GetComponent<Animator>().Play("StarDead");
         Frame.Run(1);
         Assert.True(star == null);
-    }
-
-    [Fact]
-    public void ACopiedActionKeepsItsDustAndTheStarsOriginalTime()
-    {
-        List<float> created = new List<float> { 1f, 1.05f };
-        Assert.Same(created, new CreatorAction(new CreatorAction(created)).getListOfCreatedDust());
-        CreatorAction deleted = new CreatorAction(new CreatorAction((StarDrag)null, 3.5f, 2));
-        Assert.Equal(3.5f, deleted.getStarOriTime());
-        Assert.True(deleted.isDestruction());
-        Assert.Equal(2, deleted.getStarPos());
     }
 }

@@ -63,6 +63,25 @@ public class MenuTests : GameTest
     }
 
     [Fact]
+    public void ABankFadesInToItsVolumePlaysTheAskedClipAndFadesOutWhenStopped()
+    {
+        AudioSource source = GameUtilities.soundFX.PlaySound("ritualAmbiance", 1f, 2);
+        Assert.Equal("ritualAmbiance_2", source.clip.name);
+        Assert.True(source.loop);
+        Frame.Run(30);
+        Assert.Equal(0.225f, source.volume, 0.01f);
+        Frame.Run(40);
+        Assert.Equal(0.45f, source.volume);
+        GameUtilities.soundFX.StopBank("ritualAmbiance", 0.5f);
+        Frame.Run(15);
+        Assert.True(source.isPlaying && source.volume < 0.45f);
+        Frame.Run(20);
+        Assert.Equal(0f, source.volume);
+        Assert.False(source.isPlaying);
+        Assert.Null(GameUtilities.soundFX.PlaySound("NoSuchBank", 0f, 0));
+    }
+
+    [Fact]
     public void F12SavesScreenshotsUnderTheFirstFreeNumbers()
     {
         File.WriteAllText("Screenshot_001.png", "taken before");

@@ -35,8 +35,9 @@ public class NotificationTests : GameTest
     }
 
     [Fact]
-    public void AFixedDateReminderFiresOnThatDayAtItsTime()
+    public void AFixedDateReminderFiresOnThatDayAtItsTimeAndReplacesItsGroup()
     {
+        scheduler.SendMessage("ScheduleNotifications", "StoryUnfinished");
         scheduler.SendMessage("ScheduleNotifications", "Story13");
         scheduler.SendMessage("ScheduleNotifications", "NoSuchReminder");
         LocalNotificationTemplate only = Assert.Single(Pending());

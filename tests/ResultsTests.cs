@@ -1,3 +1,4 @@
+using System.IO;
 using System.Linq;
 using Analytics_Flurry;
 using UnityEngine;
@@ -8,9 +9,14 @@ using Xunit;
 
 public class ResultsTests : GameTest
 {
-    readonly GameEngine engine;
+    GameEngine engine;
 
     public ResultsTests()
+    {
+        Build();
+    }
+
+    void Build()
     {
         Scenes.Global();
         Scenes.Results();
@@ -79,21 +85,24 @@ public class ResultsTests : GameTest
     [Fact]
     public void TheGradeFollowsTheProgressAndAFailBelowTheRequiredPart()
     {
-        foreach ((float progress, string grade) in new[] { (0.65f, "C"), (0.85f, "B"), (0.995f, "A"), (0.997f, "S") })
+        // Each case on a fresh screen, as each run opens the scene anew.
+        foreach ((float progress, int story, GameDifficulty difficulty, string grade) in new[] {
+            (0.65f, 0, GameDifficulty.UserNormal, "C"), (0.85f, 0, GameDifficulty.UserNormal, "B"), (0.995f, 0, GameDifficulty.UserNormal, "A"),
+            (0.997f, 0, GameDifficulty.UserNormal, "S"), (0.65f, 2, GameDifficulty.Hard, "Fail"), (0.1f, 13, GameDifficulty.Hard, "C") })
         {
-            Finish(progress, 0, GameDifficulty.UserNormal);
+            Restart();
+            Build();
+            Finish(progress, story, difficulty);
             Assert.Equal(grade, Get<ScoreDisplay>("ScoreDisplay").finalGradeString);
         }
-        Finish(0.65f, 2, GameDifficulty.Hard);
-        Assert.Equal("Fail", Get<ScoreDisplay>("ScoreDisplay").finalGradeString);
-        Finish(0.1f, 13, GameDifficulty.Hard);
-        Assert.Equal("C", Get<ScoreDisplay>("ScoreDisplay").finalGradeString);
     }
 
     [Fact]
     public void AFailedRunKeepsItsOrbsAndRetriesAndShowsTheFirstFailsOnly()
     {
         engine.retryCount = 2;
+        LoadSceneHelper.Instance.Add("SharingValidation", true);
+        LoadSceneHelper.Instance.Add("SharingSuccess", true);
         for (int run = 1; run <= 4; run++)
         {
             Finish(0.3f, 5, GameDifficulty.Normal, 1000, 0);
@@ -103,6 +112,8 @@ public class ResultsTests : GameTest
             Obj("firstFailCanvas").SetActive(false);
         }
         Assert.Equal("collectibleStarEmpty", Get<Image>("starsCollected[0]").sprite.name);
+        Assert.Equal("1 000", TextOf("scoreMax"));
+        Assert.False(LoadSceneHelper.Instance.KeyExists("SharingSuccess"));
         Assert.Equal(2, engine.retryCount);
         Assert.False(SaveUtilities.GetSaveData("isaoL5").star1N);
         Assert.False(SaveUtilities.LevelCompleted(5, true));
@@ -169,7 +180,6 @@ public class ResultsTests : GameTest
     [Fact]
     public void ARecordingIsStoppedWithTheLevelAndSharedOnceTheServiceAnswers()
     {
-        Everyplay.StartRecording();
         Finish(0.8f, 4, GameDifficulty.Normal, 4200);
         Obj("ScoreDisplay").SendMessage("LaunchAnimation");
         Frame.Run(300);
@@ -183,7 +193,7 @@ public class ResultsTests : GameTest
     [Fact]
     public void ASharedUserTrackComparesWithItsRecordReportsThePlayAndOffersToShare()
     {
-        using CatalogueServer server = new CatalogueServer();
+        using CatalogueServer server = new CatalogueServer(Path.Combine(data, "catalogue"));
         CreatorLibrary.lihServer = server.Url;
         LoadSceneHelper.Instance.Add("TrackShared", true);
         LoadSceneHelper.Instance.Add("SocialName", "Mika");
@@ -199,5 +209,7 @@ public class ResultsTests : GameTest
         Assert.True(Obj("socialRecordText").activeSelf);
         Assert.True(Obj("sharePopup").activeSelf);
         Assert.Equal(150, SaveUtilities.GetSaveData("user_77").scoreHard);
+        Obj("ScoreDisplay").SendMessage("AcceptShare");
+        Assert.True(LoadSceneHelper.Instance.KeyExists("SharingValidation") && LoadSceneHelper.Instance.KeyExists("SharingSuccess"));
     }
 }

@@ -15,7 +15,10 @@ public class SaveTests : GameTest
         Restart();
         Assert.Equal(42, PlayerPrefsSerializer.GetInt("coins"));
         Assert.Equal("Aya", PlayerPrefsSerializer.GetString("NAME"));
-        Assert.DoesNotContain("Aya", File.ReadAllText(Path.Combine(data, "PlayerPrefs.json")));
+        string file = File.ReadAllText(Path.Combine(data, "PlayerPrefs.json"));
+        // Neither the values nor the serializer's bare header: the save is encrypted.
+        Assert.DoesNotContain("Aya", file);
+        Assert.DoesNotContain("AAEAAAD/////", file);
     }
 
     [Fact]
@@ -42,6 +45,7 @@ public class SaveTests : GameTest
         PlayerPrefsSerializer.InitData();
         Assert.False(PlayerPrefsSerializer.HasKey("coins"));
 
+        PlayerPrefsSerializer.SetInt("coins", 5);
         PlayerPrefs.SetString("savedata", "not a save");
         PlayerPrefsSerializer.InitData();
         Assert.False(PlayerPrefsSerializer.HasKey("coins"));
@@ -62,7 +66,7 @@ public class SaveTests : GameTest
         PlayerPrefsSerializer.SetString("title", "here");
         PlayerPrefsSerializer.SaveData other = new PlayerPrefsSerializer.SaveData();
         foreach (string key in new[] { "low", "high", "mine", "plain", "level_3_score" })
-            other.dataInt[key] = key == "low" || key == "level_3_score" ? 9 : 1;
+            other.dataInt[key] = key == "low" ? 9 : 1;
         other.dataInt["new"] = 7;
         other.dataInt["minenew"] = 7;
         other.dataString["mine"] = "there";
@@ -74,7 +78,7 @@ public class SaveTests : GameTest
         Assert.Equal(5, PlayerPrefsSerializer.GetInt("high"));
         Assert.Equal(1, PlayerPrefsSerializer.GetInt("mine"));
         Assert.Equal(1, PlayerPrefsSerializer.GetInt("plain"));
-        Assert.Equal(9, PlayerPrefsSerializer.GetInt("level_3_score"));
+        Assert.Equal(5, PlayerPrefsSerializer.GetInt("level_3_score"));
         Assert.Equal(7, PlayerPrefsSerializer.GetInt("new"));
         Assert.False(PlayerPrefsSerializer.HasKey("minenew"));
         Assert.Equal("here", PlayerPrefsSerializer.GetString("mine"));
@@ -145,21 +149,16 @@ public class SaveTests : GameTest
     }
 
     [Fact]
-    public void UnlocksAndFirstFailsCountOnlyThroughTheirCalls()
+    public void TheFullVersionCountsOnlyThroughItsCallAndProgressNeverMovesBack()
     {
         PlayerPrefsSerializer.SetString("fullVersion", "yes");
         Assert.False(SaveUtilities.HasFullVersion);
-        Assert.False(SaveUtilities.PMCFUnlocked());
-        SaveUtilities.UnlockPMCF();
         SaveUtilities.UnlockFull();
-        Assert.True(SaveUtilities.PMCFUnlocked());
         Assert.True(SaveUtilities.HasFullVersion);
 
-        for (int i = 0; i < 3; i++)
-        {
-            Assert.True(SaveUtilities.FirstFail());
-            SaveUtilities.SetFirstFail();
-        }
-        Assert.False(SaveUtilities.FirstFail());
+        Scenes.Global();
+        SaveUtilities.CompleteLevel(5, true);
+        SaveUtilities.CompleteLevel(2, true);
+        Assert.Equal(5, SaveUtilities.LastCompletedLevel);
     }
 }

@@ -7,7 +7,7 @@ using Xunit;
 
 public class SharingTests : GameTest
 {
-    readonly CatalogueServer server = new CatalogueServer();
+    readonly CatalogueServer server;
     readonly GameObject upload;
 
     public SharingTests()
@@ -18,6 +18,7 @@ public class SharingTests : GameTest
         Directory.CreateDirectory(Application.temporaryCachePath);
         File.WriteAllText(Path.Combine(Application.temporaryCachePath, "top100.cache"), "old list");
         File.WriteAllText(Path.Combine(data, "myPlaytracks.tmp"), "old list");
+        server = new CatalogueServer(Path.Combine(data, "catalogue"));
         CreatorLibrary.lihServer = server.Url;
         Scenes.Global();
         Scenes.Library();
@@ -49,8 +50,12 @@ public class SharingTests : GameTest
     {
         Social.localUser.authenticated = true;
         WinValidationRun();
-        Share(new Playtrack("mine.seq"));
+        string sent = File.ReadAllText(Path.Combine(data, "mine.seq"));
+        Playtrack mine = new Playtrack("mine.seq");
+        Share(mine);
 
+        Assert.Equal("1.seq", mine.getSEQFile());
+        Assert.Equal(sent, File.ReadAllText(Path.Combine(data, "catalogue", "1.seq")));
         Assert.Equal(new[] { "1.m4a", "1.seb", "1.seq" }, Directory.GetFiles(data).Select(Path.GetFileName).Where(f => f.StartsWith("1") || f.StartsWith("mine")).OrderBy(f => f));
         string[] seq = File.ReadAllLines(Path.Combine(data, "1.seq"));
         Assert.Contains("#seb=@DATA@/1.seb", seq);
@@ -65,9 +70,16 @@ public class SharingTests : GameTest
         Assert.False(Obj("sharingPopUp").activeSelf);
         Assert.Equal("gp_ach_first_created_track", Social.reportedProgress.Single().id);
 
-        Share(new Playtrack("1.seq"));
+        // The flags are spent: the next track is validated again, then gets the next id.
+        File.WriteAllText(Path.Combine(data, "two.seq"), "#Title=Two");
+        File.WriteAllText(Path.Combine(data, "two.seb"), "");
+        Playtrack two = new Playtrack("two.seq");
+        Share(two);
         Assert.True(Obj("validateTrackPopUp").activeSelf);
         Assert.Single(server.tracks);
+        WinValidationRun();
+        Share(two);
+        Assert.Equal("2.seq", two.getSEQFile());
     }
 
     [Fact]

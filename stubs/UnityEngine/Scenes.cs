@@ -1,6 +1,7 @@
 // Stand-in for Unity's scene manager and analytics (not the engine): no scene files are loaded, the
-// scene asked for is recorded and printed; analytics events are kept in a list.
+// scene asked for is recorded and printed; analytics events are kept in a list and printed.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
@@ -35,6 +36,7 @@ namespace UnityEngine.Analytics
 		public static AnalyticsResult CustomEvent(string customEventName, IDictionary<string, object> eventData)
 		{
 			events.Add((customEventName, eventData));
+			Debug.Log("Analytics " + customEventName + " " + string.Join(", ", eventData.Select(p => p.Key + "=" + p.Value)));
 			return AnalyticsResult.Ok;
 		}
 	}
