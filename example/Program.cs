@@ -210,7 +210,7 @@ public static class Program
         LoadSceneHelper helper = go.GetComponent<LoadSceneHelper>();
         if (helper != null)
             foreach (KeyValuePair<string, object> entry in helper.Data)
-                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}{1} = {2}", new string(' ', depth * 2 + 2), entry.Key, entry.Value));
+                Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "{0}{1} = {2}", new string(' ', depth * 2 + 2), entry.Key, entry.Value).Replace("\n", "\\n"));
         foreach (Transform child in go.transform.children)
             Show(child.gameObject, depth + 1);
     }
