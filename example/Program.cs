@@ -63,16 +63,19 @@ public static class Program
             Show(words.Length > 1 ? Find(words[1]) : null, words.Length > 1);
         else if (words.Length < 2)
             Console.WriteLine("unknown command: " + string.Join(' ', words));
-        else if (command == "set" && words.Length == 4 && Find(words[1]) == null && Hosts.TryGetValue(words[1], out Type host))
-            Set(host, words[2], words[3], words[1]);
         else if (Find(words[1]) is not GameObject go)
-            Console.WriteLine("no object " + words[1]);
+        {
+            if (command == "set" && words.Length == 4 && Hosts.TryGetValue(words[1], out Type host))
+                Set(new object[] { host }, words[2], words[3], words[1]);
+            else
+                Console.WriteLine("no object " + words[1]);
+        }
         else if (command == "open" || command == "close")
             go.SetActive(command == "open");
         else if (command == "click" && words.Length >= 3)
             Click(go, words[2], words.Length > 3 ? words[3] : null);
         else if (command == "set" && words.Length == 4)
-            Set(go.GetComponents<Component>().FirstOrDefault(c => Member(c, words[2].Split('.')[0]) != null), words[2], words[3], go.name);
+            Set(go.GetComponents<Component>(), words[2], words[3], go.name);
         else
             Console.WriteLine("unknown command: " + string.Join(' ', words));
         return 1;
@@ -105,10 +108,11 @@ public static class Program
         go.SendMessage(method, parameters.Length == 1 && arg != null ? Convert(arg, parameters[0].ParameterType) : null);
     }
 
-    /// <summary>Sets a field or property of a component (or a static class) following a dotted path; a dictionary takes the last name as its key.</summary>
-    static void Set(object target, string path, string text, string owner)
+    /// <summary>Sets a field or property of the first of the targets (components, or a static class) that has the path's first name, following a dotted path; a dictionary takes the last name as its key.</summary>
+    static void Set(IEnumerable<object> targets, string path, string text, string owner)
     {
         string[] names = path.Split('.');
+        object target = targets.FirstOrDefault(t => Member(t, names[0]) != null);
         for (int i = 0; i < names.Length - 1 && target != null; i++)
             target = Member(target, names[i]) is MemberInfo member ? Get(target, member) : null;
         string last = names[names.Length - 1];
