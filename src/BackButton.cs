@@ -34,8 +34,7 @@ public class BackButton : MonoBehaviour
 	}
 	
 	public bool Remove(Func<bool> func) {
-		backAction.Remove (func);
-		return true;
+		return backAction.Remove (func);
 	}
 	
 	public void Clear() {

@@ -92,11 +92,13 @@ class CreatorDust : MonoBehaviour {
 
     public void addDust(Event e, bool display = true)
     {
-        // Keys must be unique, so a duplicate time is moved 1 ms later; a third event at the same
-        // time would still throw.
+        // Keys must be unique, so a duplicate time is moved on by 1 ms until it is free.
         if (dust.ContainsKey(e.getTime() / 1000f))
         {
-            dust.Add(e.getTime() / 1000f + 0.001f, e.getZone());
+            float time = e.getTime() / 1000f + 0.001f;
+            while (dust.ContainsKey(time))
+                time += 0.001f;
+            dust.Add(time, e.getZone());
         }
         else
         {

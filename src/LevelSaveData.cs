@@ -111,6 +111,7 @@ public class LevelSaveData
 		if (score > (normal ? scoreNormal : scoreHard))
 		{
 			PlayerPrefsSerializer.SetInt(key + (normal ? "scoreNormal" : "scoreHard"), score);
+			if (normal) scoreNormal = score; else scoreHard = score;
 		}
 	}
 	

@@ -5,6 +5,7 @@ using System.IO;
 using System.Text;
 using System.Linq;
 using System.Security.Cryptography;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
 internal class PasswordContainer
@@ -124,7 +125,25 @@ public class PlayerPrefsSerializer {
 	}
 
 
-	public static BinaryFormatter bf = new BinaryFormatter();
+	// Reads back only what a save holds: SaveData, its dictionaries and their parts; any other type
+	// named in the bytes is refused before it is built.
+	class SaveDataBinder : SerializationBinder
+	{
+		static readonly Type[] allowed = {
+			typeof(SaveData), typeof(Dictionary<string, int>), typeof(Dictionary<string, float>), typeof(Dictionary<string, string>),
+			typeof(KeyValuePair<string, int>), typeof(KeyValuePair<string, float>), typeof(KeyValuePair<string, string>),
+			Type.GetType("System.Collections.Generic.GenericEqualityComparer`1[System.String]")
+		};
+
+		public override Type BindToType(string assemblyName, string typeName)
+		{
+			Type type = Type.GetType(typeName + ", " + assemblyName);
+			if (Array.IndexOf(allowed, type) < 0) throw new SerializationException("Not part of a save: " + typeName);
+			return type;
+		}
+	}
+
+	public static BinaryFormatter bf = new BinaryFormatter{Binder = new SaveDataBinder()};
 	
 	public static void SerializeSave(string prefKey, object serializableObject){
 		MemoryStream memory = new MemoryStream();
@@ -423,6 +442,8 @@ public class PlayerPrefsSerializer {
 					case SaveDataMergePreference.Order.Max:
 						data.dataFloat[pair.Key] = Mathf.Max(data.dataFloat[pair.Key], other.dataFloat[pair.Key]);
 						break;
+					case SaveDataMergePreference.Order.RejectOther:
+						break;
 					default:
 						// Default: overwrite
 						data.dataFloat[pair.Key] = pair.Value;
@@ -447,6 +468,8 @@ public class PlayerPrefsSerializer {
 						break;
 					case SaveDataMergePreference.Order.Max:
 						data.dataInt[pair.Key] = Mathf.Max(data.dataInt[pair.Key], other.dataInt[pair.Key]);
+						break;
+					case SaveDataMergePreference.Order.RejectOther:
 						break;
 					default:
 						// Default: overwrite

@@ -63,11 +63,11 @@ public class SaveUtilities {
 
 			if (value > prev)			
 				PlayerPrefsSerializer.SetInt("total_stars", value);
-			if (value > 500)
+			if (value >= 500)
 				CompleteAchievement("tap_500_stars", true);
-			if (value > 2500)
+			if (value >= 2500)
 				CompleteAchievement("tap_2500_stars", true);
-			if (value > 10000)
+			if (value >= 10000)
 				CompleteAchievement("tap_10000_stars", true);
 
 		}
@@ -85,7 +85,7 @@ public class SaveUtilities {
 				GameCenterManager.SubmitAchievement(Mathf.Min(100f * ((float)value / 10000f), 100f), "tap_10000_perfect", value >= 10000);
 			if (value > prev)				
 				PlayerPrefsSerializer.SetInt("total_perfect_stars", value);
-			if (value > 10000)
+			if (value >= 10000)
 				CompleteAchievement("tap_10000_perfect", true);				
 		}
 	}
@@ -101,7 +101,7 @@ public class SaveUtilities {
 	/// </summary>
 	public static bool FirstLoad()
 	{
-		return LastCompletedLevel < 1;
+		return LastCompletedLevel < 1 && PlayerPrefsSerializer.GetInt("first_load", 0) == 0;
 	}
 
 	public static void SetFirstLoad()

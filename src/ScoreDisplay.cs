@@ -62,6 +62,7 @@ public class ScoreDisplay : MonoBehaviour {
         levelName.text = GameUtilities.engine.levelNameText;
         GameUtilities.soundFX.PlaySound ("ritualAmbiance", 2f, GameUtilities.engine.CurrentKit.asset.musicNumber);
         panelStatus = true;
+        hardMode = userMode = firstFail = false;
 
         switch (GameUtilities.engine.Difficulty) {
             case GameDifficulty.Normal:
@@ -410,7 +411,7 @@ public class ScoreDisplay : MonoBehaviour {
         string t = score.ToString("n", nfi);
         _this.scoreValue.text = t;
         if (score > _this.maxScore)
-            _this.scoreMax.text = newRecord ? newRecordString : string.Empty + t;
+            _this.scoreMax.text = (newRecord ? newRecordString : string.Empty) + t;
         yield return null;
     }
 

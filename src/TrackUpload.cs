@@ -75,8 +75,9 @@ class TrackUpload : MonoBehaviour
             {
                 sp.getHeaderData().Add("Artist", "Unknown");
             }
-            // These header edits only touch the in-memory parser and are never written back here.
+            // The header edits are written back so the uploaded file carries them.
             sp.getHeaderData()["Author"] = (string)LoadSceneHelper.Instance.GetData("Remote_Name", string.Empty);
+            sp.writeToFile(seqPath);
 
             LihServerCommunication.LihServerResponse response = new LihServerCommunication.LihServerResponse();
             yield return StartCoroutine(LihServerCommunication.Instance.ShareTrack((string)LoadSceneHelper.Instance.GetData("Remote_UID", "0"), musicName, length, artistName, nbStars, nbObstacles, genreName, origineName, link, thumbnailLink, seqPath, sebPath, score, response));

@@ -61,7 +61,7 @@ public class ResultsTests : GameTest
         Assert.Equal("A", TextOf("finalGrade"));
         Assert.True(Obj("normalGrade").activeSelf);
         Assert.Equal("123 456", TextOf("scoreValue"));
-        Assert.Equal("New Record", TextOf("scoreMax"));
+        Assert.Equal("New Record\n123 456", TextOf("scoreMax"));
         Assert.Equal(0.93f.ToString("P0"), TextOf("progressPercent"));
         Assert.Equal("50", TextOf("scorePerfect"));
         Assert.All(new[] { 0, 1, 2 }, i => Assert.Equal("collectibleStarFull", Get<Image>("starsCollected[" + i + "]").sprite.name));
@@ -118,6 +118,15 @@ public class ResultsTests : GameTest
         Assert.False(SaveUtilities.GetSaveData("isaoL5").star1N);
         Assert.False(SaveUtilities.LevelCompleted(5, true));
         Assert.Equal(1000, SaveUtilities.GetSaveData("isaoL5").scoreNormal);
+    }
+
+    [Fact]
+    public void AScreenShownAgainTakesTheNewRunsMode()
+    {
+        Social.localUser.authenticated = true;
+        Finish(0.8f, 4, GameDifficulty.UserHard, 700);
+        Finish(0.8f, 4, GameDifficulty.Normal, 800);
+        Assert.Equal((800L, "gp_lb_level_04_normal"), Social.reportedScores.Single());
     }
 
     [Fact]

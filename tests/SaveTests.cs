@@ -62,6 +62,7 @@ public class SaveTests : GameTest
         });
         foreach (string key in new[] { "low", "high", "mine", "plain", "level_3_score" })
             PlayerPrefsSerializer.SetInt(key, 5);
+        PlayerPrefsSerializer.SetFloat("mine", 5);
         PlayerPrefsSerializer.SetString("mine", "here");
         PlayerPrefsSerializer.SetString("title", "here");
         PlayerPrefsSerializer.SaveData other = new PlayerPrefsSerializer.SaveData();
@@ -69,6 +70,7 @@ public class SaveTests : GameTest
             other.dataInt[key] = key == "low" ? 9 : 1;
         other.dataInt["new"] = 7;
         other.dataInt["minenew"] = 7;
+        other.dataFloat["mine"] = 1;
         other.dataString["mine"] = "there";
         other.dataString["title"] = "there";
 
@@ -76,7 +78,8 @@ public class SaveTests : GameTest
 
         Assert.Equal(5, PlayerPrefsSerializer.GetInt("low"));
         Assert.Equal(5, PlayerPrefsSerializer.GetInt("high"));
-        Assert.Equal(1, PlayerPrefsSerializer.GetInt("mine"));
+        Assert.Equal(5, PlayerPrefsSerializer.GetInt("mine"));
+        Assert.Equal(5, PlayerPrefsSerializer.GetFloat("mine"));
         Assert.Equal(1, PlayerPrefsSerializer.GetInt("plain"));
         Assert.Equal(5, PlayerPrefsSerializer.GetInt("level_3_score"));
         Assert.Equal(7, PlayerPrefsSerializer.GetInt("new"));
@@ -110,6 +113,24 @@ public class SaveTests : GameTest
         PlayerPrefsSerializer.SetInt("coins", 1);
         PlayerPrefsSerializer.MergeICloud();
         Assert.Equal(1, PlayerPrefsSerializer.GetInt("coins"));
+
+        // Bytes naming another type are refused before that type is built.
+        PlayerPrefsSerializer.SerializeSave("other", new NotASave());
+        PlayerPrefsSerializer.PrepareICloudMerge(PlayerPrefs.GetString("other"));
+        PlayerPrefsSerializer.MergeICloud();
+        Assert.False(NotASave.built);
+    }
+
+    [System.Serializable]
+    class NotASave
+    {
+        public static bool built;
+
+        [System.Runtime.Serialization.OnDeserialized]
+        void Built(System.Runtime.Serialization.StreamingContext context)
+        {
+            built = true;
+        }
     }
 
     [Fact]
@@ -160,5 +181,10 @@ public class SaveTests : GameTest
         SaveUtilities.CompleteLevel(5, true);
         SaveUtilities.CompleteLevel(2, true);
         Assert.Equal(5, SaveUtilities.LastCompletedLevel);
+
+        LevelSaveData level = SaveUtilities.GetSaveData("isaoL2");
+        level.SaveScore(900, true);
+        level.SaveScore(500, true);
+        Assert.Equal(900, SaveUtilities.GetSaveData("isaoL2").scoreNormal);
     }
 }

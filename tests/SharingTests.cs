@@ -50,12 +50,11 @@ public class SharingTests : GameTest
     {
         Social.localUser.authenticated = true;
         WinValidationRun();
-        string sent = File.ReadAllText(Path.Combine(data, "mine.seq"));
         Playtrack mine = new Playtrack("mine.seq");
         Share(mine);
 
         Assert.Equal("1.seq", mine.getSEQFile());
-        Assert.Equal(sent, File.ReadAllText(Path.Combine(data, "catalogue", "1.seq")));
+        Assert.Contains("#Author=", File.ReadAllLines(Path.Combine(data, "catalogue", "1.seq")));
         Assert.Equal(new[] { "1.m4a", "1.seb", "1.seq" }, Directory.GetFiles(data).Select(Path.GetFileName).Where(f => f.StartsWith("1") || f.StartsWith("mine")).OrderBy(f => f));
         string[] seq = File.ReadAllLines(Path.Combine(data, "1.seq"));
         Assert.Contains("#seb=@DATA@/1.seb", seq);
