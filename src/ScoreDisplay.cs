@@ -293,12 +293,12 @@ public class ScoreDisplay : MonoBehaviour {
     IEnumerator ScoreAnimation() {
         int score = scoreObject.ScoreValue;
         GameUtilities.soundFX.PlaySound("statisticsloop", 0, 0);
-        yield return StartCoroutine (StatsAnimation (this, 1f));
+        yield return StartCoroutine (StatsAnimation (1f));
         GameUtilities.soundFX.StopBank ("statisticsloop", 0.2f);
         // From here on game time is frozen, so every later wait and lerp has to use unscaled time.
         Time.timeScale = 0f;
-        yield return StartCoroutine (OrbsAnimation (this, 1f));
-        yield return StartCoroutine (MainScoreAnimation (this));
+        yield return StartCoroutine (OrbsAnimation (1f));
+        yield return StartCoroutine (MainScoreAnimation ());
         yield return StartCoroutine(WaitForUnscaledSeconds(0.5f));
         finalGrade.text = finalGradeString;
         if (fail)
@@ -312,7 +312,7 @@ public class ScoreDisplay : MonoBehaviour {
         if (fail) {
             for (int i = 0; i < 3; i++)
                 starsStatus [i] = false;
-            yield return StartCoroutine (OrbsAnimation (this, 1f));
+            yield return StartCoroutine (OrbsAnimation (1f));
         } else {
             if (LoadSceneHelper.Instance.KeyExists ("SharingValidation"))
                 LoadSceneHelper.Instance.Add ("SharingSuccess", true);
@@ -352,19 +352,19 @@ public class ScoreDisplay : MonoBehaviour {
         Everyplay.RecordingStopped -= Everyplay_RecordingStopped;
     }
 
-    IEnumerator StatsAnimation(ScoreDisplay _this, float duration) {
-        StartCoroutine(ScoreLerp(_this.scoreMiss, 0, _this.scoreObject.scoreGrades[3], duration));
-        StartCoroutine(ScoreLerp(_this.scoreGood, 0, _this.scoreObject.scoreGrades[2], duration));
-        StartCoroutine(ScoreLerp(_this.scoreCombo, 0, _this.scoreObject.MaxCombo, duration));
-        StartCoroutine(ScoreLerp(_this.scoreGreat, 0, _this.scoreObject.scoreGrades[1], duration));
-        StartCoroutine(ScoreLerp(_this.scorePerfect, 0, _this.scoreObject.scoreGrades[0], duration));
+    IEnumerator StatsAnimation(float duration) {
+        StartCoroutine(ScoreLerp(scoreMiss, 0, scoreObject.scoreGrades[3], duration));
+        StartCoroutine(ScoreLerp(scoreGood, 0, scoreObject.scoreGrades[2], duration));
+        StartCoroutine(ScoreLerp(scoreCombo, 0, scoreObject.MaxCombo, duration));
+        StartCoroutine(ScoreLerp(scoreGreat, 0, scoreObject.scoreGrades[1], duration));
+        StartCoroutine(ScoreLerp(scorePerfect, 0, scoreObject.scoreGrades[0], duration));
         // Fractions become rounded percentages; for example 0.876 becomes (int)(87.6 + 0.5) = 88.
         StartCoroutine(ScoreLerp(dustPrecisionText, 0, (int)(scoreObject.DustCatchedPrecision * 100f + 0.5f), duration, string.Empty, "%"));
         StartCoroutine(ScoreLerp(dustCollectedText, 0, (int)(scoreObject.DustCatched * 100f + 0.5f), duration, string.Empty, "%"));
         yield return StartCoroutine(WaitForUnscaledSeconds(duration));
     }
 
-    IEnumerator OrbsAnimation(ScoreDisplay _this, float duration) {
+    IEnumerator OrbsAnimation(float duration) {
         // The duration is split into four waits, one before each of the three orbs and one after
         // the last.
         float realDuration = duration / 4f;
@@ -380,9 +380,9 @@ public class ScoreDisplay : MonoBehaviour {
         yield return StartCoroutine(WaitForUnscaledSeconds(realDuration));
     }
 
-    IEnumerator MainScoreAnimation(ScoreDisplay _this) {
+    IEnumerator MainScoreAnimation() {
         NumberFormatInfo nfi = new NumberFormatInfo() { NumberGroupSeparator = " ", NumberDecimalDigits = 0 };
-        int score = _this.scoreObject.ScoreValue;
+        int score = scoreObject.ScoreValue;
         float progress = GameUtilities.engine.progressScript.FinalProgress();
         // The lerp runs at two seconds per full progress, so 60% progress takes 1.2 seconds and
         // the slider reaches 0.6.
@@ -390,12 +390,12 @@ public class ScoreDisplay : MonoBehaviour {
         string newRecordString = I2.Loc.ScriptLocalization.GetOrTerm("GAMEPLAY_NEW_RECORD", "New Record");
         AudioSource src = GameUtilities.soundFX.PlaySound ("scoreLoop", 0, 0);
         for (float ratio = 0f; ratio < timing; ratio += Time.unscaledDeltaTime) {
-            _this.sliderProgress.fillAmount = (ratio / 2f);
+            sliderProgress.fillAmount = (ratio / 2f);
             int value = (int)Mathf.Lerp(0f, (float)score, (ratio / timing));
             string text = value.ToString("n", nfi);
-            _this.scoreValue.text = text;
-            if (value > _this.maxScore)
-                _this.scoreMax.text = text;
+            scoreValue.text = text;
+            if (value > maxScore)
+                scoreMax.text = text;
             // Subtracting 0.005 keeps P0 rounding from showing a percent that has not been reached
             // yet.
             progressPercent.text = (ratio / 2f - 0.005f).ToString("P0");
@@ -407,11 +407,11 @@ public class ScoreDisplay : MonoBehaviour {
         // normally.
         progressPercent.text = (progress < 0.6 ? progress-0.005f : progress).ToString("P0");
         GameUtilities.soundFX.StopBank ("scoreLoop", 1f);
-        _this.sliderProgress.fillAmount = progress;
+        sliderProgress.fillAmount = progress;
         string t = score.ToString("n", nfi);
-        _this.scoreValue.text = t;
-        if (score > _this.maxScore)
-            _this.scoreMax.text = (newRecord ? newRecordString : string.Empty) + t;
+        scoreValue.text = t;
+        if (score > maxScore)
+            scoreMax.text = (newRecord ? newRecordString : string.Empty) + t;
         yield return null;
     }
 
