@@ -157,13 +157,11 @@ public class PlayerPrefsSerializer {
 	public static T Load<T>(string serializedString, bool decrypt = true){
 		try{
 			MemoryStream memory = new MemoryStream(Convert.FromBase64String(decrypt? Decrypt(serializedString) : serializedString));
-			T loaded = (T) bf.Deserialize(memory);
-			return loaded;
+			return (T) bf.Deserialize(memory);
 		}catch{
 			try{
 				MemoryStream memory = new MemoryStream(Convert.FromBase64String(serializedString));
-				T loaded = (T) bf.Deserialize(memory);
-				return loaded;
+				return (T) bf.Deserialize(memory);
 			}catch{
 				return default(T);
 			}
@@ -204,8 +202,7 @@ public class PlayerPrefsSerializer {
 			int decryptedCount = cryptoStream.Read(output, 0, output.Length);
 			memoryStream.Close();
 			cryptoStream.Close();
-			string final = Encoding.UTF8.GetString(output, 0, decryptedCount).TrimEnd("\0".ToCharArray());
-			return final;
+			return Encoding.UTF8.GetString(output, 0, decryptedCount).TrimEnd("\0".ToCharArray());
 		}catch{
 			return string.Empty;
 		}

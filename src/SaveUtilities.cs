@@ -55,11 +55,11 @@ public class SaveUtilities {
 
 			var prev = TotalStarsTapped;
 			if (prev < 500)
-				GameCenterManager.SubmitAchievement(Mathf.Min(100f * ((float)value / 500f), 100f), "tap_500_stars", value >= 500);
+				GameCenterManager.SubmitAchievement(Mathf.Min(100f * (value / 500f), 100f), "tap_500_stars", value >= 500);
 			if (prev < 2500)
-				GameCenterManager.SubmitAchievement(Mathf.Min(100f * ((float)value / 2500f), 100f), "tap_2500_stars", value >= 2500);
+				GameCenterManager.SubmitAchievement(Mathf.Min(100f * (value / 2500f), 100f), "tap_2500_stars", value >= 2500);
 			if (prev < 10000)
-				GameCenterManager.SubmitAchievement(Mathf.Min(100f * ((float)value / 10000f), 100f), "tap_10000_stars", value >= 10000);
+				GameCenterManager.SubmitAchievement(Mathf.Min(100f * (value / 10000f), 100f), "tap_10000_stars", value >= 10000);
 
 			if (value > prev)			
 				PlayerPrefsSerializer.SetInt("total_stars", value);
@@ -82,7 +82,7 @@ public class SaveUtilities {
 		{
 			var prev = TotalPerfectStarsTapped;
 			if (prev < 10000)
-				GameCenterManager.SubmitAchievement(Mathf.Min(100f * ((float)value / 10000f), 100f), "tap_10000_perfect", value >= 10000);
+				GameCenterManager.SubmitAchievement(Mathf.Min(100f * (value / 10000f), 100f), "tap_10000_perfect", value >= 10000);
 			if (value > prev)				
 				PlayerPrefsSerializer.SetInt("total_perfect_stars", value);
 			if (value >= 10000)
@@ -112,8 +112,7 @@ public class SaveUtilities {
 	public static LevelSaveData GetSaveData(string uid, bool story = false, int number = 0)
 	{
 
-		var s = new LevelSaveData(uid, story, number);
-		return s;
+		return new LevelSaveData(uid, story, number);
 	}
 	
 	public static int LastUnlockedLevel

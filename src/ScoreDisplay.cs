@@ -150,7 +150,6 @@ public class ScoreDisplay : MonoBehaviour {
             LoadSceneHelper.Instance.Add ("score", Mathf.Max ((int)LoadSceneHelper.Instance.GetData ("score", 0), scoreObject.ScoreValue));
         else
             LoadSceneHelper.Instance.Add ("score", scoreObject.ScoreValue);
-        string scoreKey = (string)LoadSceneHelper.Instance.GetData("scorekey", string.Empty);
 
         // maxScore holds the record from before this run, so the record display can still compare
         // the new score against it.
@@ -219,7 +218,7 @@ public class ScoreDisplay : MonoBehaviour {
 
                 string key = "StoryComplete_" + keystoryLevel;
                 if (Flurry.Instance != null) {
-                    EventRecordStatus status = Flurry.Instance.LogEvent(key,
+                    Flurry.Instance.LogEvent(key,
                         new Dictionary<string, string>()
                         {
                             { "Hard", hardMode ? "1" : "0" },
@@ -234,7 +233,7 @@ public class ScoreDisplay : MonoBehaviour {
                         });
 
                     key = "StarInfo_" + keystoryLevel;
-                    status = Flurry.Instance.LogEvent(key,
+                    Flurry.Instance.LogEvent(key,
                         new Dictionary<string, string>()
                         {
                             { "Hard", hardMode ? "1" : "0" },
@@ -248,7 +247,7 @@ public class ScoreDisplay : MonoBehaviour {
                         });
 
                     key = "Complete_Story_" + keystoryLevel;
-                    var res = Analytics.CustomEvent(key, new Dictionary<string, object> {
+                    Analytics.CustomEvent(key, new Dictionary<string, object> {
                         { "score", scoreObject.ScoreValue },
                         { "stars", nbStars },
                         { "progressPercent", finalProgress },
@@ -262,7 +261,7 @@ public class ScoreDisplay : MonoBehaviour {
                     });
                     if (!fail) {
                         key = "FunnelStory_" + keystoryLevel;
-                        status = Flurry.Instance.LogEvent(key,
+                        Flurry.Instance.LogEvent(key,
                             new Dictionary<string, string>());
                     }
                 }
@@ -391,7 +390,7 @@ public class ScoreDisplay : MonoBehaviour {
         AudioSource src = GameUtilities.soundFX.PlaySound ("scoreLoop", 0, 0);
         for (float ratio = 0f; ratio < timing; ratio += Time.unscaledDeltaTime) {
             sliderProgress.fillAmount = (ratio / 2f);
-            int value = (int)Mathf.Lerp(0f, (float)score, (ratio / timing));
+            int value = (int)Mathf.Lerp(0f, score, (ratio / timing));
             string text = value.ToString("n", nfi);
             scoreValue.text = text;
             if (value > maxScore)
@@ -473,8 +472,7 @@ public class ScoreDisplay : MonoBehaviour {
         maxScore = 0;
         // Resets every display so the screen can be shown again for another run without stale
         // values.
-        Text dustText = dustCollectedText.GetComponent<Text>();
-        dustText.text = "0%";
+        dustCollectedText.text = "0%";
         fail = false;
         sliderProgress.fillAmount = 0f;
         progressPercent.text = "0%";
