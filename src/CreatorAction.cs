@@ -10,7 +10,7 @@ class CreatorAction
 
     private GameObject actionObj;
 
-    private Vector3 actionV3 = Vector3.zero;
+    private Vector3 actionOldPosition = Vector3.zero;
     private bool actionCreation;
 
     private bool actionIsStar;
@@ -22,10 +22,10 @@ class CreatorAction
     private int actionStarPos;
     private Event actionEvent;
 
-    public CreatorAction(GameObject go, Vector3 v3, bool creation)
+    public CreatorAction(GameObject go, Vector3 oldPosition, bool creation)
     {
         actionObj = go;
-        actionV3 = v3;
+        actionOldPosition = oldPosition;
         actionCreation = creation;
         actionIsStar = false;
         actionIsDust = false;
@@ -39,7 +39,7 @@ class CreatorAction
     public CreatorAction(List<float> dust)
     {
         actionObj = null;
-        actionV3 = Vector3.zero;
+        actionOldPosition = Vector3.zero;
         actionCreation = true;
         actionIsStar = false;
         actionIsDust = true;
@@ -53,7 +53,7 @@ class CreatorAction
     public CreatorAction(StarDrag sd, bool creation)
     {
         actionObj = sd.gameObject;
-        actionV3 = Vector3.zero;
+        actionOldPosition = Vector3.zero;
         actionCreation = creation;
         actionIsStar = true;
         actionIsDust = false;
@@ -71,7 +71,7 @@ class CreatorAction
     public CreatorAction(StarDrag newStar, float originalTime, int pos = 0)
     {
         actionObj = newStar == null ? null : newStar.gameObject;
-        actionV3 = Vector3.zero;
+        actionOldPosition = Vector3.zero;
         actionCreation = false;
         actionIsStar = true;
         actionIsDust = false;
@@ -85,7 +85,7 @@ class CreatorAction
     public CreatorAction(Event e)
     {
         actionObj = null;
-        actionV3 = Vector3.zero;
+        actionOldPosition = Vector3.zero;
         actionCreation = false;
         actionIsStar = false;
         actionIsDust = false;
@@ -101,7 +101,7 @@ class CreatorAction
     public CreatorAction(CreatorAction cpy)
     {
         actionObj = cpy.actionObj;
-        actionV3 = cpy.actionV3;
+        actionOldPosition = cpy.actionOldPosition;
         actionCreation = cpy.actionCreation;
         actionIsStar = cpy.actionIsStar;
         actionIsDust = cpy.actionIsDust;
@@ -123,7 +123,7 @@ class CreatorAction
 
     public Vector3 getOldPosition()
     {
-        return actionV3;
+        return actionOldPosition;
     }
 
     public bool isCreation()

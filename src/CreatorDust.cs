@@ -25,14 +25,14 @@ class CreatorDust : MonoBehaviour {
     private float previousAddedDustTime;
     private Color baseColor = Color.white;
     private CreatorUI uiInterface;
-    private bool deletingStarMode;
+    private bool deletingDustMode;
     private float goal;
 
 	void OnEnable () {
         previousAddedDustTime = 0f;
         addingDustMode = false;
         uiInterface = FindObjectOfType<CreatorUI>();
-        deletingStarMode = false;
+        deletingDustMode = false;
         baseColor = playBar.color;
 	}
 
@@ -44,41 +44,41 @@ class CreatorDust : MonoBehaviour {
             // over the following frames.
             if (previousAddedDustTime + dustCaptationFrequencySec <= musicPlayer.time)
             {
-                float previousTime = previousAddedDustTime + dustCaptationFrequencySec;
-                float posX = musicScroll.getXPositionByTime(previousTime);
+                float sampleTime = previousAddedDustTime + dustCaptationFrequencySec;
+                float posX = musicScroll.getXPositionByTime(sampleTime);
                 // Clears dust already recorded in the next interval so a pass over existing dust
                 // overwrites it rather than stacking.
-                deleteDustTimeInterval(previousTime, previousTime + dustCaptationFrequencySec);
-                if (!dust.ContainsKey(previousTime))
+                deleteDustTimeInterval(sampleTime, sampleTime + dustCaptationFrequencySec);
+                if (!dust.ContainsKey(sampleTime))
                 {
-                    dust.Add(previousTime, musicScroll.ratioPosition(this.transform.position.y, GetComponent<RectTransform>().rect.height));
-                    createdDust.Add(previousTime);
+                    dust.Add(sampleTime, musicScroll.ratioPosition(this.transform.position.y, GetComponent<RectTransform>().rect.height));
+                    createdDust.Add(sampleTime);
                 }
                 else
                 {
-                    dust[previousTime] = musicScroll.ratioPosition(this.transform.position.y, GetComponent<RectTransform>().rect.height);
+                    dust[sampleTime] = musicScroll.ratioPosition(this.transform.position.y, GetComponent<RectTransform>().rect.height);
                 }
                 // Every sample is stored, but an image is drawn only for every second one;
                 // previousAddedDustTime moves only when an image is drawn.
                 if (oneDustOnTwo)
                 {
-                    Image tmpGo = Instantiate(prefabDustImage);
-                    tmpGo.transform.SetParent(uiInterface.DustZone.transform);
-                    tmpGo.gameObject.tag = "Dust";
-                    tmpGo.transform.position = new Vector3(0, this.transform.position.y, 0);
-                    tmpGo.GetComponent<RectTransform>().localPosition = new Vector3(posX, tmpGo.GetComponent<RectTransform>().localPosition.y, 0);
-                    previousAddedDustTime = previousTime;
+                    Image dustImage = Instantiate(prefabDustImage);
+                    dustImage.transform.SetParent(uiInterface.DustZone.transform);
+                    dustImage.gameObject.tag = "Dust";
+                    dustImage.transform.position = new Vector3(0, this.transform.position.y, 0);
+                    dustImage.GetComponent<RectTransform>().localPosition = new Vector3(posX, dustImage.GetComponent<RectTransform>().localPosition.y, 0);
+                    previousAddedDustTime = sampleTime;
                 }
                 oneDustOnTwo = !oneDustOnTwo;
             }
         }
-        else if (deletingStarMode && uiInterface.isInPreview())
+        else if (deletingDustMode && uiInterface.isInPreview())
         {
             if (previousAddedDustTime + dustCaptationFrequencySec <= musicPlayer.time)
             {
-                float previousTime = previousAddedDustTime + dustCaptationFrequencySec;
-                deleteDustTimeInterval(previousAddedDustTime, previousTime);
-                previousAddedDustTime = previousTime;
+                float sampleTime = previousAddedDustTime + dustCaptationFrequencySec;
+                deleteDustTimeInterval(previousAddedDustTime, sampleTime);
+                previousAddedDustTime = sampleTime;
             }
         }
 
@@ -106,11 +106,11 @@ class CreatorDust : MonoBehaviour {
         }
         if (display)
         {
-            Image tmpGo = Instantiate(prefabDustImage);
-            tmpGo.transform.SetParent(uiInterface.DustZone.transform, false);
-            tmpGo.gameObject.tag = "Dust";
-            tmpGo.transform.position = new Vector3(0, musicScroll.zonePositionF(e.getZone(), GetComponent<RectTransform>().rect.height), 0);
-            tmpGo.GetComponent<RectTransform>().localPosition = new Vector3(musicScroll.getXPositionByTime(e.getTime() / 1000f), tmpGo.GetComponent<RectTransform>().localPosition.y, 0);
+            Image dustImage = Instantiate(prefabDustImage);
+            dustImage.transform.SetParent(uiInterface.DustZone.transform, false);
+            dustImage.gameObject.tag = "Dust";
+            dustImage.transform.position = new Vector3(0, musicScroll.zonePositionF(e.getZone(), GetComponent<RectTransform>().rect.height), 0);
+            dustImage.GetComponent<RectTransform>().localPosition = new Vector3(musicScroll.getXPositionByTime(e.getTime() / 1000f), dustImage.GetComponent<RectTransform>().localPosition.y, 0);
         }
     }
 
@@ -178,7 +178,7 @@ class CreatorDust : MonoBehaviour {
         if (addingDustMode)
         {
             addingDustMode = false;
-            deletingStarMode = false;
+            deletingDustMode = false;
             playBar.color = baseColor;
 
             // The list is copied because createdDust is cleared when the next recording starts.
@@ -193,7 +193,7 @@ class CreatorDust : MonoBehaviour {
             // Starts 0.05 s before the play head so the first sample lands at the current time.
             previousAddedDustTime = musicPlayer.time - 0.05f;
             addingDustMode = true;
-            deletingStarMode = false;
+            deletingDustMode = false;
             playBar.color = Color.yellow;
             createdDust.Clear();
 
@@ -205,10 +205,10 @@ class CreatorDust : MonoBehaviour {
 
     public void switchDeletingDustMode()
     {
-        if (deletingStarMode)
+        if (deletingDustMode)
         {
             addingDustMode = false;
-            deletingStarMode = false;
+            deletingDustMode = false;
             playBar.color = baseColor;
 
             GetComponent<Image>().color = Color.white;
@@ -219,7 +219,7 @@ class CreatorDust : MonoBehaviour {
         {
             previousAddedDustTime = musicPlayer.time - 0.05f;
             addingDustMode = false;
-            deletingStarMode = true;
+            deletingDustMode = true;
             playBar.color = Color.red;
 
             GetComponent<Image>().color = Color.red;

@@ -29,7 +29,7 @@ public class CreatorPlayMenu : MonoBehaviour
         LoadSceneHelper.Instance.Add("CanShare", fromStart);
         LoadSceneHelper.Instance.Add("difficulty", GameDifficulty.UserNormal);
 
-        StartCoroutine(corountionePlay());
+        StartCoroutine(coroutinePlay());
     }
 
     public void play()
@@ -58,7 +58,7 @@ public class CreatorPlayMenu : MonoBehaviour
             LoadSceneHelper.Instance.Add("record", true);
         }
 
-        StartCoroutine(corountionePlay());
+        StartCoroutine(coroutinePlay());
     }
     public void cancel()
     {
@@ -68,7 +68,7 @@ public class CreatorPlayMenu : MonoBehaviour
     /// The save must finish before the Gameplay scene loads, because the game reads the saved
     /// files.
     /// </summary>
-    IEnumerator corountionePlay()
+    IEnumerator coroutinePlay()
     {
         StartCoroutine(ui.loadSave.save());
 

@@ -186,11 +186,11 @@ public class ScoreDisplay : MonoBehaviour {
         } else {
             leaderBoardButton.SetActive(false);
             if((bool)LoadSceneHelper.Instance.GetData("TrackShared", false)) {
-                int ppScore = (int)LoadSceneHelper.Instance.GetData("SocialScore", 0);
-                string ppName = (string)LoadSceneHelper.Instance.GetData("SocialName", "SorbetFraise");
+                int socialScore = (int)LoadSceneHelper.Instance.GetData("SocialScore", 0);
+                string socialName = (string)LoadSceneHelper.Instance.GetData("SocialName", "SorbetFraise");
                 // The localized template may use Arabic-Indic digits in its placeholders, so they
                 // are turned back into {0} and {1} before formatting.
-                socialRecordText.text = string.Format(ScriptLocalization.GetOrTerm(scoreObject.ScoreValue > ppScore ? "SOCIAL_RECORD_BATTU" : "SOCIAL_RECORD_NONBATTU").Replace("{٠}", "{0}").Replace("{١}", "{1}"), ppName, ppScore);
+                socialRecordText.text = string.Format(ScriptLocalization.GetOrTerm(scoreObject.ScoreValue > socialScore ? "SOCIAL_RECORD_BATTU" : "SOCIAL_RECORD_NONBATTU").Replace("{٠}", "{0}").Replace("{١}", "{1}"), socialName, socialScore);
                 StartCoroutine(SendPlay());
                 SaveUtilities.CompleteAchievement("first_download_and_play", true);
             }

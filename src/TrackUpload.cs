@@ -62,7 +62,7 @@ class TrackUpload : MonoBehaviour
             // A SoundCloudID header marks a SoundCloud import; every other track is treated as an
             // iTunes import.
             ImportMusicMethod origin = (sp.getHeaderData().ContainsKey("SoundCloudID") ? ImportMusicMethod.SOUNDCLOUD : ImportMusicMethod.ITUNES);
-            string origineName = ((int)origin).ToString();
+            string originName = ((int)origin).ToString();
             string link = origin == ImportMusicMethod.SOUNDCLOUD ? sp.GetHeaderOrValue("SoundCloudID", string.Empty) : sp.GetHeaderOrValue("iTunesTrackID", string.Empty);
             string thumbnailLink = sp.GetHeaderOrValue("artWorkURL", string.Empty);
             string seqPath = (Application.persistentDataPath + '/' + pt.getSEQFile()).Trim();
@@ -80,7 +80,7 @@ class TrackUpload : MonoBehaviour
             sp.writeToFile(seqPath);
 
             LihServerCommunication.LihServerResponse response = new LihServerCommunication.LihServerResponse();
-            yield return StartCoroutine(LihServerCommunication.Instance.ShareTrack((string)LoadSceneHelper.Instance.GetData("Remote_UID", "0"), musicName, length, artistName, nbStars, nbObstacles, genreName, origineName, link, thumbnailLink, seqPath, sebPath, score, response));
+            yield return StartCoroutine(LihServerCommunication.Instance.ShareTrack((string)LoadSceneHelper.Instance.GetData("Remote_UID", "0"), musicName, length, artistName, nbStars, nbObstacles, genreName, originName, link, thumbnailLink, seqPath, sebPath, score, response));
             
             if (!response.error)
             {
